@@ -1,0 +1,12 @@
+namespace AlneRen
+{
+	using System.Diagnostics.CodeAnalysis;
+	using System.Windows;
+
+	/// <summary>
+	/// Interaction logic for App.xaml
+	/// </summary>
+	public partial class App : Application
+	{
+	}
+}

@@ -1,0 +1,20 @@
+namespace AlneRen
+{
+	using System.Windows;
+	using Caliburn.Micro;
+	using AlneRen.ViewModels;
+
+	public class AppBootstrapper : BootstrapperBase
+	{
+		public AppBootstrapper()
+			: base(true)
+		{
+			this.Initialize();
+		}
+
+		protected override void OnStartup(object sender, StartupEventArgs e)
+		{
+			this.DisplayRootViewFor<MainViewModel>(null);
+		}
+	}
+}
