@@ -1,0 +1,12 @@
+namespace AlneRen.Views
+{
+	using System.Windows;
+
+	public partial class MainView : Window
+	{
+		public MainView()
+		{
+			this.InitializeComponent();
+		}
+	}
+}
