@@ -23,7 +23,7 @@ namespace AlneRen.Tests
 			return listener;
 		}
 
-		private static void SearchAndWait(MainViewModel model)
+		private static void SearchAndWait(MainViewModel model, int presses = 1)
 		{
 			var done = new ManualResetEventSlim();
 			model.PropertyChanged += (o, e) =>
@@ -31,7 +31,8 @@ namespace AlneRen.Tests
 				if (e.PropertyName == "SearchIsVisible" && model.SearchIsVisible)
 					done.Set();
 			};
-			model.SearchGateways();
+			for (int i = 0; i < presses; i++)
+				model.SearchGateways();
 			Assert.True(done.Wait(TimeSpan.FromSeconds(60)));
 		}
 
@@ -76,6 +77,22 @@ namespace AlneRen.Tests
 						model.SearchGateways();
 				};
 				SearchAndWait(model);
+				Assert.Empty(model.FoundGateways);
+			}
+			finally
+			{
+				listener.Stop();
+			}
+		}
+
+		[Fact]
+		public void SecondPressBeforeSearchStartsCancels()
+		{
+			var model = new MainViewModel();
+			var listener = Listen(OnLocalNetwork(model, 200));
+			try
+			{
+				SearchAndWait(model, 2);
 				Assert.Empty(model.FoundGateways);
 			}
 			finally

@@ -112,9 +112,9 @@ namespace AlneRen.ViewModels
 
 			if (!_workerRunning)
 			{
+				_workerRunning = true;
 				worker.DoWork += (o, ea) =>
 				{
-					_workerRunning = true;
 					SearchIsVisible = false;
 					BusyIsVisible = true;
 					FoundGateways.Clear();
