@@ -142,8 +142,7 @@ namespace AlneRen.ViewModels
 							return;
 						}
 
-						var client = new TcpClient();
-						try
+						using (var client = new TcpClient())
 						{
 							var ip = IPAddress.Parse(ipToCheck);
 							var connectResult = client.BeginConnect(ip, 8883, null, null);
@@ -163,10 +162,6 @@ namespace AlneRen.ViewModels
 								}
 							}
 							ipToCheck = ipPrefix;
-						}
-						finally
-						{
-							if (client != null) ((IDisposable)client).Dispose();
 						}
 					}
 				};
