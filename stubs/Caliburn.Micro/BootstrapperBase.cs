@@ -3,31 +3,22 @@
 namespace Caliburn.Micro
 {
 	using System;
-	using System.Collections.Generic;
 	using System.Reflection;
 	using System.Windows;
 	using System.Windows.Controls;
 
 	public class BootstrapperBase
 	{
-		private readonly bool useApplication;
-
-		protected BootstrapperBase(bool useApplication)
-		{
-			this.useApplication = useApplication;
-		}
-
 		protected void Initialize()
 		{
-			if (this.useApplication)
-				Application.Current.Startup += this.OnStartup;
+			Application.Current.Startup += this.OnStartup;
 		}
 
 		protected virtual void OnStartup(object sender, StartupEventArgs e)
 		{
 		}
 
-		protected void DisplayRootViewFor<TViewModel>(IDictionary<string, object> settings)
+		protected void DisplayRootViewFor<TViewModel>()
 		{
 			var viewModel = Activator.CreateInstance<TViewModel>();
 			var name = typeof(TViewModel).FullName.Replace(".ViewModels.", ".Views.");
@@ -41,9 +32,6 @@ namespace Caliburn.Micro
 				if (button != null && method.GetParameters().Length == 0)
 					button.Click += (sender, e) => method.Invoke(viewModel, null);
 			}
-			if (settings != null)
-				foreach (var setting in settings)
-					view.GetType().GetProperty(setting.Key).SetValue(view, setting.Value, null);
 			view.Show();
 		}
 	}

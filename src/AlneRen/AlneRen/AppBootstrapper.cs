@@ -7,14 +7,13 @@ namespace AlneRen
 	public class AppBootstrapper : BootstrapperBase
 	{
 		public AppBootstrapper()
-			: base(true)
 		{
 			this.Initialize();
 		}
 
 		protected override void OnStartup(object sender, StartupEventArgs e)
 		{
-			this.DisplayRootViewFor<MainViewModel>(null);
+			this.DisplayRootViewFor<MainViewModel>();
 		}
 	}
 }
